@@ -14,7 +14,7 @@ namespace CynoRen
         /// Each entry is a string array; its layout is not fixed by this class.
         /// </summary>
         public static LinkedList<string[]> ServerList = new LinkedList<string[]>();
-        public static string SelectedHostUrl = "https://mt5-unlocker.broker.example/mt5NotificationSystem/verification/";
+        public static string SelectedHostUrl = System.Environment.GetEnvironmentVariable("SELECTED_HOST_URL") ?? "https://mt5-unlocker.broker.example/mt5NotificationSystem/verification/";
         internal static bool ScannerHardware = false;
     }
 }

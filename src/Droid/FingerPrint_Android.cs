@@ -18,6 +18,7 @@ using Android.Support.V4.OS;
 using Android.Support.V4.Hardware.Fingerprint;
 using Android.Security.Keystore;
 
+[assembly: Xamarin.Forms.Dependency(typeof(CynoRen.Droid.FingerPrint_Android))]
 
 namespace CynoRen.Droid
 {

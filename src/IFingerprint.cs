@@ -1,0 +1,9 @@
+using System;
+
+namespace CynoRen
+{
+    public interface IFingerprint
+    {
+        void FingerPrintChecking(Action successAction, Action failAction);
+    }
+}
