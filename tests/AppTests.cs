@@ -32,7 +32,7 @@ namespace CynoRen.Tests
             int port = ((IPEndPoint)socket.LocalEndpoint).Port;
             socket.Stop();
             Environment.SetEnvironmentVariable("SELECTED_HOST_URL", "http://127.0.0.1:" + port + "/");
-            Environment.SetEnvironmentVariable("ANDROID_DATA", Path.Combine(Path.GetTempPath(), "cynoren-tests-" + port));
+            Environment.SetEnvironmentVariable("ANDROID_DATA", Path.Combine(Path.GetTempPath(), "cynoren-tests-" + Guid.NewGuid()));
             server = new VerificationServer(port, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "accounts.txt"), TextWriter.Synchronized(sms));
             server.Start();
         }

@@ -35,7 +35,7 @@ namespace Android
 
         internal static bool OnUiThread => Thread.CurrentThread == ui;
 
-        public static void Post(Action action) => queue.Add(action);
+        internal static void Post(Action action) => queue.Add(action);
 
         /// <summary>Starts the activity on the UI thread, as Android does, with a clear screen.</summary>
         public static void Start(Activity activity) => Run(() =>
@@ -59,14 +59,16 @@ namespace Android
             string[] words = line.Split(new[] { ' ' }, 3);
             string name = words.Length > 1 ? words[1] : "";
             if (words[0] == "tap" && Tap(name)
-                || words[0] == "type" && PageViews().TryGetValue(name, out View view) && view is Entry entry && Type(entry, words.Length > 2 ? words[2] : "")
+                || words[0] == "type" && Type(name, words.Length > 2 ? words[2] : "")
                 || words[0] == "finger" && FingerprintManagerCompat.Touch(name == "good"))
                 return;
             Console.WriteLine("? " + line + "  (tap NAME | type NAME TEXT | finger good|bad | quit)");
         });
 
-        static bool Type(Entry entry, string text)
+        static bool Type(string name, string text)
         {
+            if (!PageViews().TryGetValue(name, out View view) || !(view is Entry entry))
+                return false;
             entry.Text = text;
             return true;
         }
