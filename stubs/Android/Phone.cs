@@ -123,10 +123,13 @@ namespace Android
         static Page CurrentPage => App?.MainPage is NavigationPage navigation ? navigation.CurrentPage : App?.MainPage;
 
         /// <summary>The current page's named views, by the names its XAML gives them.</summary>
-        static Dictionary<string, View> PageViews() =>
-            CurrentPage?.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                .Where(f => f.GetValue(CurrentPage) is View).ToDictionary(f => f.Name, f => (View)f.GetValue(CurrentPage))
-            ?? new Dictionary<string, View>();
+        static Dictionary<string, View> PageViews()
+        {
+            Page page = CurrentPage;
+            return page == null ? new Dictionary<string, View>()
+                : page.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    .Where(f => f.GetValue(page) is View).ToDictionary(f => f.Name, f => (View)f.GetValue(page));
+        }
 
         /// <summary>Prints the screen when it changed, or always after an input.</summary>
         static void Render(bool always)
