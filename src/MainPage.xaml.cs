@@ -68,8 +68,8 @@ namespace CynoRen
             }
         }
         /// <summary>
-        /// Polls every 200 ms until the fingerprint code sets passCodeChecking; each wait recurses,
-        /// so a long wait grows the stack by one frame per poll.
+        /// Polls every 200 ms until the fingerprint code sets passCodeChecking; each wait schedules
+        /// the next poll on a timer, so a long wait does not grow the stack.
         /// </summary>
         private void CheckingObserveTask()
         {
@@ -77,8 +77,7 @@ namespace CynoRen
             {
                 if (!SharedLibrary.passCodeChecking)
                 {
-                    System.Threading.Thread.Sleep(200);
-                    CheckingObserveTask();
+                    Task.Delay(200).ContinueWith(t => CheckingObserveTask());
                 }
                 else
                 {

@@ -64,7 +64,7 @@ namespace CynoRen
         public async void Request(string Account)
         {
             
-            var HttpClient = new HttpClient();
+            using var HttpClient = new HttpClient();
             try{
                 var PostData = new FormUrlEncodedContent(new[]
                 {
@@ -72,7 +72,7 @@ namespace CynoRen
                     ,new System.Collections.Generic.KeyValuePair<string, string>("account", Account)
                 });
                 Console.WriteLine("ZZZ->" + SharedLibrary.SelectedHostUrl + "api.php");
-                var response = await HttpClient.PostAsync(new Uri(SharedLibrary.SelectedHostUrl + "api.php"), PostData);
+                using var response = await HttpClient.PostAsync(new Uri(SharedLibrary.SelectedHostUrl + "api.php"), PostData);
                 if(response.IsSuccessStatusCode){
                     string content = await response.Content.ReadAsStringAsync();
                     Console.WriteLine("XXX->" + content);

@@ -60,7 +60,7 @@ namespace CynoRen
         /// </summary>
         public async void VerfiryAsync(string Code)
         {
-			System.Net.Http.HttpClient HttpClient = new System.Net.Http.HttpClient();
+			using System.Net.Http.HttpClient HttpClient = new System.Net.Http.HttpClient();
 
 			try
 			{
@@ -72,7 +72,7 @@ namespace CynoRen
                         });
                 // The form fields cmd, account and code are posted to api.php under the selected
                 // host URL.
-                System.Net.Http.HttpResponseMessage response = await HttpClient.PostAsync(
+                using System.Net.Http.HttpResponseMessage response = await HttpClient.PostAsync(
                     new Uri(SharedLibrary.SelectedHostUrl + "api.php"),
                     PostData
                 );

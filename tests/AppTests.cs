@@ -197,19 +197,45 @@ namespace CynoRen.Tests
             }
         }
 
+        /// <summary>The example in a child process, with an enrolled finger; its output is the screen.</summary>
+        static Process Example(out Func<string> screen)
+        {
+            var output = new StringBuilder();
+            var info = new ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Example.exe")) { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
+            info.EnvironmentVariables["FINGERPRINT_SENSOR"] = "enrolled";
+            Process app = Process.Start(info);
+            app.OutputDataReceived += (sender, e) => { lock (output) output.Append(e.Data + "\n"); };
+            app.BeginOutputReadLine();
+            screen = () => { lock (output) return output.ToString(); };
+            return app;
+        }
+
+        /// <summary>Mono prints each thread's stack on SIGQUIT: the poller left by a cancelled scan must not pile up frames.</summary>
+        [Fact]
+        public void AfterACancelledScanThePollerDoesNotGrowTheStack()
+        {
+            using (Process app = Example(out Func<string> screen))
+            {
+                Shows("[MainPage]", screen);
+                app.StandardInput.WriteLine("tap UnlockButton");
+                app.StandardInput.WriteLine("tap buttonCancel");
+                Thread.Sleep(2000);
+                Process.Start("kill", "-QUIT " + app.Id).WaitForExit();
+                Shows("Full thread dump", screen);
+                app.StandardInput.WriteLine("quit");
+                app.WaitForExit();
+                Assert.True(Regex.Matches(screen(), "CheckingObserveTask").Count < 2, screen());
+            }
+        }
+
         /// <summary>The example runs in a child process: the saved account outlives it, and Finish ends it.</summary>
         [Fact]
         public void AfterARestartTheSavedAccountIsFilledInAndFinishEndsTheApp()
         {
             Request("10002");
             Shows("[VerifyPage]");
-            var output = new StringBuilder();
-            var info = new ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Example.exe")) { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
-            using (Process app = Process.Start(info))
+            using (Process app = Example(out Func<string> screen))
             {
-                app.OutputDataReceived += (sender, e) => { lock (output) output.Append(e.Data + "\n"); };
-                app.BeginOutputReadLine();
-                Func<string> screen = () => { lock (output) return output.ToString(); };
                 Shows("[MainPage]", screen);
                 app.StandardInput.WriteLine("tap UnlockButton");
                 app.StandardInput.WriteLine("finger good");

@@ -177,6 +177,7 @@ namespace CynoRen.Droid
 
             //Check if user scan the fingerprint or cancel
             CryptoObjectHelper cryptoObjectHelper = new CryptoObjectHelper();
+            CancellationSignal?.Cancel();
             CancellationSignal = new Android.Support.V4.OS.CancellationSignal();
             // The callback reads the static dialogView assigned below, so it acts on the most
             // recently shown popup.
