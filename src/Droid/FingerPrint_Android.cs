@@ -8,7 +8,6 @@ using Android.Runtime;
 using Android.Content;
 using Android.Views;
 using Android.Widget;
-using JSS = System.String;
 using Android.OS;
 using Android.Graphics;
 using Xamarin.Forms.Platform.Android;
