@@ -34,7 +34,7 @@ namespace CynoRen
             Account.Text = res.Account;
             AccountEntry.Placeholder = res.LoginAccount;
             Hints.Text = res.Hints;
-            ReqesutButton.Text = res.Request;
+            RequestButton.Text = res.Request;
             P2R1.Text = res.P2R1;
             P2R2.Text = res.P2R2;
             OKText = res.OK;
@@ -53,7 +53,7 @@ namespace CynoRen
         {
             // Disabled to stop duplicate requests while one is in flight; every path of Request,
             // including an exception, re-enables it through ResetButton.
-            ReqesutButton.IsEnabled = false;
+            RequestButton.IsEnabled = false;
             Request(AccountEntry.Text);
         }
 
@@ -133,7 +133,7 @@ namespace CynoRen
                 {
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        ReqesutButton.IsEnabled = true;
+                        RequestButton.IsEnabled = true;
                     });
                 })).Start();
         }

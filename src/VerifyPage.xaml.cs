@@ -50,15 +50,15 @@ namespace CynoRen
         {
             Console.WriteLine(UnlockButton.Text);
             // The button stays disabled while the request runs, so a second tap cannot send
-            // another check; every path through VerfiryAsync re-enables it.
+            // another check; every path through VerifyAsync re-enables it.
             UnlockButton.IsEnabled = false;
-            VerfiryAsync(SMSVerifyEntry.Text);
+            VerifyAsync(SMSVerifyEntry.Text);
         }
 
         /// <summary>
         /// Async void, so the caller does not wait and exceptions must be caught inside.
         /// </summary>
-        public async void VerfiryAsync(string Code)
+        public async void VerifyAsync(string Code)
         {
 			using System.Net.Http.HttpClient HttpClient = new System.Net.Http.HttpClient();
 

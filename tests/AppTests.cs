@@ -64,7 +64,7 @@ namespace CynoRen.Tests
         {
             Unlock();
             Phone.Input("type AccountEntry " + account);
-            Phone.Input("tap ReqesutButton");
+            Phone.Input("tap RequestButton");
         }
 
         static string Code(string account) => Regex.Match(sms.ToString(), "account " + account + ": your one-time password is (\\d{6})\\s*$", RegexOptions.Multiline | RegexOptions.RightToLeft).Groups[1].Value;
@@ -185,8 +185,8 @@ namespace CynoRen.Tests
             try
             {
                 Request("10001");
-                Assert.Contains("ReqesutButton: <Request One-Time Password> (disabled)", Phone.Screen);
-                Shows("ReqesutButton: <Request One-Time Password>\n");
+                Assert.Contains("RequestButton: <Request One-Time Password> (disabled)", Phone.Screen);
+                Shows("RequestButton: <Request One-Time Password>\n");
                 Thread.Sleep(500);
                 Assert.StartsWith("[RequestPage]", Phone.Screen);
                 Assert.DoesNotContain("[alert]", Phone.Screen);
@@ -240,7 +240,7 @@ namespace CynoRen.Tests
                 app.StandardInput.WriteLine("tap UnlockButton");
                 app.StandardInput.WriteLine("finger good");
                 Shows("AccountEntry: [10002]", screen);
-                app.StandardInput.WriteLine("tap ReqesutButton");
+                app.StandardInput.WriteLine("tap RequestButton");
                 Shows("[VerifyPage]", screen);
                 app.StandardInput.WriteLine("type SMSVerifyEntry " + Code("10002"));
                 app.StandardInput.WriteLine("tap UnlockButton");
