@@ -114,9 +114,9 @@ namespace CynoRen
         public void GoBack(object sender, EventArgs e)
         {
             ResetButton();
-			RequestPage mainPage = new RequestPage();
-			NavigationPage.SetHasNavigationBar(mainPage, false);
-			App.Current.MainPage = new NavigationPage(mainPage);
+			RequestPage requestPage = new RequestPage();
+			NavigationPage.SetHasNavigationBar(requestPage, false);
+			App.Current.MainPage = new NavigationPage(requestPage);
         }
 
         public void ResetButton()

@@ -154,8 +154,8 @@ namespace CynoRen.Droid
             //Show the No hardware Dialog
 
             builder = new AlertDialog.Builder(MainActivity.context);
-            var dialog = (LayoutInflater)MainActivity.context.GetSystemService(Context.LayoutInflaterService);
-            var layoutView = dialog.Inflate(Resource.Layout.popup_finger_layout, null);
+            var inflater = (LayoutInflater)MainActivity.context.GetSystemService(Context.LayoutInflaterService);
+            var layoutView = inflater.Inflate(Resource.Layout.popup_finger_layout, null);
             builder.SetView(layoutView);
             dialogView = builder.Show();
             dialogView.SetCanceledOnTouchOutside(false);
@@ -184,8 +184,8 @@ namespace CynoRen.Droid
 
 
             builder = new AlertDialog.Builder(MainActivity.context);
-            var dialog = (LayoutInflater)MainActivity.context.GetSystemService(Context.LayoutInflaterService);
-            var layoutView = dialog.Inflate(Resource.Layout.popup_finger_layout, null);
+            var inflater = (LayoutInflater)MainActivity.context.GetSystemService(Context.LayoutInflaterService);
+            var layoutView = inflater.Inflate(Resource.Layout.popup_finger_layout, null);
             builder.SetView(layoutView);
             dialogView = builder.Show();
             // Blocks only taps outside the popup; the Cancel button is the way to close it.
