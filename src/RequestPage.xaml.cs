@@ -45,8 +45,7 @@ namespace CynoRen
             // This runs after the SharedLibrary check, so a saved account always wins over the
             // in-memory one.
             if(Application.Current.Properties.ContainsKey("Account")){
-                string saveAccount = Application.Current.Properties["Account"].ToString();
-                AccountEntry.Text = saveAccount;
+                AccountEntry.Text = Application.Current.Properties["Account"].ToString();
             }
         }
         public void SendRequest(object sender, EventArgs args)

@@ -32,17 +32,17 @@ namespace CynoRen
             {
 				LocalizationJson = JsonConvert.DeserializeObject(lang.ENLangJson);
             }
-            VerifyCodeLabel.Text = (string)LocalizationJson.VerifyCode;
-            SMSVerifyEntry.Placeholder = (string)LocalizationJson.EnterVerification;
-            Hints.Text = (string)LocalizationJson.Hints;
-            GoBackButton.Text = (string)LocalizationJson.Change;
-            UnlockButton.Text = (string)LocalizationJson.Verify;
-            P3R1.Text = (string)LocalizationJson.P3R1;
-            GoBackLabel.Text = (string)LocalizationJson.P3R2;
+            VerifyCodeLabel.Text = LocalizationJson.VerifyCode;
+            SMSVerifyEntry.Placeholder = LocalizationJson.EnterVerification;
+            Hints.Text = LocalizationJson.Hints;
+            GoBackButton.Text = LocalizationJson.Change;
+            UnlockButton.Text = LocalizationJson.Verify;
+            P3R1.Text = LocalizationJson.P3R1;
+            GoBackLabel.Text = LocalizationJson.P3R2;
             // P3R3 supplies the alert text shown for an invalid code, both for a rejected code and
             // for a non-success HTTP status.
-            InvalidText = (string)LocalizationJson.P3R3;
-            OKText = (string)LocalizationJson.OK;
+            InvalidText = LocalizationJson.P3R3;
+            OKText = LocalizationJson.OK;
 
         }
 
